@@ -70,5 +70,23 @@ namespace FunctionComment.Tests
             Assert.Equal("void tick(void)\n{\n}\n", File.ReadAllText(file));
             Assert.False(File.Exists(Path.Combine(dir, "none.c")));
         }
+
+        [Theory]
+        [InlineData(1200)]
+        [InlineData(1201)]
+        [InlineData(65001)]
+        public void KeepsEncoding(int codePage)
+        {
+            Encoding encoding = Encoding.GetEncoding(codePage);
+            string file = Path.Combine(dir, "a.c");
+            File.WriteAllText(file, "#include \"a.h\"\n// 中文\nint add(int a, int b)\n{\n}\n", encoding);
+
+            Run(Exe, file, "2");
+            byte[] bytes = File.ReadAllBytes(file);
+            byte[] mark = encoding.GetPreamble();
+            Assert.Equal(mark, bytes.Take(mark.Length));
+            string text = encoding.GetString(bytes, mark.Length, bytes.Length - mark.Length).Replace("\r\n", "\n");
+            Assert.Matches(@"^#include ""a.h""\n// 中文\n/\*[^{]*: add\n[^{]*\*/\nint add\(int a, int b\)\n\{\n\}\n$", text);
+        }
     }
 }
