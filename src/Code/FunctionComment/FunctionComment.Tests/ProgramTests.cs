@@ -37,10 +37,11 @@ namespace FunctionComment.Tests
         {
             string file = Path.Combine(dir, "a.c");
             string before = "#include \"a.h\"\n\nint count;\n";
-            string function = "static void setNames(char **names,\tint  n)\n{\n}\n\nvoid tick(void)\n{\n}\n";
+            string function = "static void\nsetNames(char **names,\n\tint  n)\n{\n}\n\nvoid tick(void)\n{\n}\n";
             File.WriteAllText(file, before + function);
 
             Run(Exe, file, "3");
+            Assert.Equal((byte)'#', File.ReadAllBytes(file)[0]);
             string text = File.ReadAllText(file).Replace("\r\n", "\n");
             Assert.StartsWith(before + "/*", text);
             Assert.EndsWith("*/\n" + function, text);

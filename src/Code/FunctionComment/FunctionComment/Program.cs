@@ -47,6 +47,11 @@ namespace FunctionComment
                 }
                 if (aLineStr != null)
                 {
+                    //函数头跨多行时, 读到')'为止
+                    while (aLineStr.IndexOf(')') < 0 && reader.Peek() >= 0)
+                    {
+                        aLineStr += Environment.NewLine + reader.ReadLine();
+                    }
                     strb.AppendLine(TemplateDeal(templateStr, GetFunctionName(aLineStr), GetParamters(aLineStr)));
                     while (aLineStr != null)
                     {
@@ -61,7 +66,7 @@ namespace FunctionComment
         private static string GetFunctionName(string aStr)
         {
             string blockStr = aStr.Substring(0, aStr.IndexOf('(')).Trim();
-            blockStr = blockStr.Replace('\t', ' ');
+            blockStr = blockStr.Replace('\t', ' ').Replace('\n', ' ');
             return blockStr.Substring(blockStr.LastIndexOf(' ') + 1);
         }
 
