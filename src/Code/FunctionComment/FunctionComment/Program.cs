@@ -20,22 +20,22 @@ namespace FunctionComment
                 Console.WriteLine("未能获取到文件路径, 不支持新建未保存的文件...");
                 return;
             }
-            string tempFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "function.c");
-            if (!File.Exists(tempFile))
+            string templateFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "function.c");
+            if (!File.Exists(templateFile))
             {
-                Console.WriteLine(string.Format("模板文件[{0}]未找到...", tempFile));
+                Console.WriteLine(string.Format("模板文件[{0}]未找到...", templateFile));
                 return;
             }
-            string templateStr = File.ReadAllText(tempFile, FileEncodeUtil.GetType(tempFile));
+            string templateStr = File.ReadAllText(templateFile, FileEncodeUtil.GetType(templateFile));
 
 
             Encoding aEncoding = FileEncodeUtil.GetType(aFile);
             string str = File.ReadAllText(aFile, aEncoding);
-            int skipCont = Convert.ToInt32(args[1]);
+            int skipCount = Convert.ToInt32(args[1]);
             StringBuilder strb = new StringBuilder();
             using (StringReader reader = new StringReader(str))
             {
-                while (skipCont-- > 0)
+                while (skipCount-- > 0)
                 {
                     strb.AppendLine(reader.ReadLine());
                 }
@@ -52,7 +52,7 @@ namespace FunctionComment
                     {
                         aLineStr += Environment.NewLine + reader.ReadLine();
                     }
-                    strb.AppendLine(TemplateDeal(templateStr, GetFunctionName(aLineStr), GetParamters(aLineStr)));
+                    strb.AppendLine(TemplateDeal(templateStr, GetFunctionName(aLineStr), GetParameters(aLineStr)));
                     while (aLineStr != null)
                     {
                         strb.AppendLine(aLineStr);
@@ -70,13 +70,13 @@ namespace FunctionComment
             return blockStr.Substring(blockStr.LastIndexOf(' ') + 1);
         }
 
-        private static string GetParamters(string aStr)
+        private static string GetParameters(string aStr)
         {
             string blockStr = aStr.Substring(aStr.LastIndexOf('(') + 1);
             blockStr = blockStr.Substring(0, blockStr.IndexOf(')')).Trim();
-            string[] paramters = blockStr.Split(',');
+            string[] parameters = blockStr.Split(',');
             StringBuilder strb = new StringBuilder();
-            foreach (var item in paramters)
+            foreach (var item in parameters)
             {
                 blockStr = item.Trim().Replace('\t', ' ');
                 blockStr = blockStr.Substring(blockStr.LastIndexOf(' ') + 1);
